@@ -1,0 +1,2 @@
+// Reads the log4net section of the program's configuration file at start.
+[assembly: log4net.Config.XmlConfigurator]

@@ -69,6 +69,10 @@ namespace Daltetec.LaunchEpc
                 return 1;
             }
             DaltetecOpenMain daltetecMain = new DaltetecOpenMain(oem);
+            if (daltetecMain.daltetecLaunchRegistry == null)
+            {
+                return 1;
+            }
             string launchParameter;
             DaltetecOpenUtil daltetecOpenUtil = new DaltetecOpenUtil();
             string baseUrl = daltetecMain.daltetecLaunchRegistry.GetParameter(oem, "baseUrl");
@@ -124,7 +128,7 @@ namespace Daltetec.LaunchEpc
             catch (Exception e)
             {
                 log.Error("daltetec-open::main, Exception occured ::" + e.GetBaseException());                
-                status = 0;
+                status = 1;
             }
             return status;
         }

@@ -237,6 +237,7 @@ namespace Daltetec.LaunchEpc
         private bool SendEpcParameters(string namedPipeURL, string launchParams)
         {
             bool result = false;
+            LaunchEPCInterface pipeProxy = null;
             log.Debug("daltetec-open::SendEpcParameters::launchParameter::" + launchParams);
             try
             {
@@ -244,7 +245,7 @@ namespace Daltetec.LaunchEpc
                 // the call throws and is reported as false.
                 NetNamedPipeBinding netPipeBinding = new NetNamedPipeBinding(NetNamedPipeSecurityMode.None);
                 EndpointAddress endpointAddress = new EndpointAddress(namedPipeURL);
-                LaunchEPCInterface pipeProxy = ChannelFactory<LaunchEPCInterface>.CreateChannel(netPipeBinding, endpointAddress);
+                pipeProxy = ChannelFactory<LaunchEPCInterface>.CreateChannel(netPipeBinding, endpointAddress);
                 log.Debug("daltetec-open::daltetec-open Connected to Named Pipe LaunchEPCMonitor Server ");
                 pipeProxy.SendEPCParams(launchParams);
                 result = true;
@@ -253,6 +254,13 @@ namespace Daltetec.LaunchEpc
             {
                 log.Error("daltetec-open::LaunchEPC, Exception while launching EPC.", ex);
                 result = false;
+            }
+            finally
+            {
+                if (pipeProxy != null)
+                {
+                    ((IClientChannel)pipeProxy).Abort();
+                }
             }
             log.Debug("daltetec-open::SendEpcParameters::result::" + result.ToString());
             return result;
@@ -277,6 +285,10 @@ namespace Daltetec.LaunchEpc
             {
                 log.Error(e.Message);
                 isAppRunning = false;
+            }
+            finally
+            {
+                ((IClientChannel)pipeProxy).Abort();
             }
             return isAppRunning;
         }

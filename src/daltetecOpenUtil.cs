@@ -135,25 +135,25 @@ namespace Daltetec.LaunchEpc
 
             if (launchParameter != null && launchParameter.Length > 0)
             {
-                string[] toReturn;
+                string[] keyValue;
                 char[] parsingDelimiters = new char[] { '&' };
                 // remove everything in front of : (like epc:)
-                int returnPosition = launchParameter.IndexOf(":", 0);
-                if (returnPosition > 0)
+                int colonPosition = launchParameter.IndexOf(":", 0);
+                if (colonPosition > 0)
                 {
                     // remove everything in front of and including the :
-                    launchParameter = launchParameter.Remove(0, returnPosition + 1);
+                    launchParameter = launchParameter.Remove(0, colonPosition + 1);
                 }
 
                 string[] paramList = launchParameter.Split(parsingDelimiters);
 
                 foreach (string param in paramList)
                 {
-                    char[] parsingDelimiters2 = new char[] { '=' };
-                    toReturn = param.Split(parsingDelimiters2);
-                    if (toReturn[0] == key)
+                    char[] keyValueDelimiters = new char[] { '=' };
+                    keyValue = param.Split(keyValueDelimiters);
+                    if (keyValue[0] == key)
                     {
-                        return toReturn.Length > 1 ? toReturn[1] : "";
+                        return keyValue.Length > 1 ? keyValue[1] : "";
                     }
                 }
             }

@@ -32,7 +32,7 @@ namespace Daltetec.LaunchEpc
             {
                 resources = new ResourceManager(resource, System.Reflection.Assembly.GetExecutingAssembly());
                 DaltetecOpenUtil.Resources = resources;
-                string initialLaunchProblem = DaltetecOpenUtil.GetResourceString(LAUNCHPROBLEM);
+                DaltetecOpenUtil.GetResourceString(LAUNCHPROBLEM);
 
                 DaltetecOpenUtil.OemName = oem;
                 daltetecLaunchRegistry = new DaltetecLaunchRegistry.CCoDaltetecLaunchRegistry();
